@@ -145,7 +145,7 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                     // The stored flag is a hash of the library hash combined with the product name
                     // and a fixed suffix. A check must rebuild it from exactly the same three
                     // parts, in the same order.
-                    sw2.Write(this.getSha1Hash(sHyperHash + Application.ProductName + "YOUR_PROTECTION_SALT"));
+                    sw2.Write(getSha1Hash(sHyperHash + Application.ProductName + "YOUR_PROTECTION_SALT"));
                     sw2.Close();
                 }
             }

@@ -491,11 +491,11 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                     if (pIsArithmetic(sArgument))
                     {
                         dCoefficient = System.Convert.ToDouble(pArithmeticsCalculate(sArgument));
-                        // The domain is x ≥ 1. Below it, the whole call returns nanText at once,
+                        // The domain is x ≥ 1. Below it, the whole call returns sNaN at once,
                         // and the rest of sOut is not evaluated.
                         if (dCoefficient < dOne)
                         {
-                            return nanText;
+                            return sNaN;
                         }
                         // √(x−1)·√(x+1) equals √(x²−1) for x ≥ 1 but never forms x·x, which would
                         // overflow above about 1.3e154. x = 2 gives ln(2 + 1.732) ≈ 1.317.
@@ -507,7 +507,7 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         dCoefficient = System.Convert.ToDouble(procedureCalculate(sArgument));
                         if (dCoefficient < dOne)
                         {
-                            return nanText;
+                            return sNaN;
                         }
                         dResult = System.Math.Log(dCoefficient + System.Math.Sqrt(dCoefficient - dOne) * System.Math.Sqrt(dCoefficient + dOne), dE);
                         sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
@@ -527,7 +527,7 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         // below would be of zero.
                         if (dCoefficient <= -dOne || dCoefficient >= dOne)
                         {
-                            return nanText;
+                            return sNaN;
                         }
                         // This is ½(ln(1+x) − ln(1−x)); x = 0.5 gives ½·ln 3 ≈ 0.5493.
                         dResult = dOne / dTwo * (System.Math.Log(dOne + dCoefficient, dE) - System.Math.Log(dOne - dCoefficient, dE));
@@ -538,7 +538,7 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         dCoefficient = System.Convert.ToDouble(procedureCalculate(sArgument));
                         if (dCoefficient <= -dOne || dCoefficient >= dOne)
                         {
-                            return nanText;
+                            return sNaN;
                         }
                         dResult = dOne / dTwo * (System.Math.Log(dOne + dCoefficient, dE) - System.Math.Log(dOne - dCoefficient, dE));
                         sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
@@ -558,7 +558,7 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         // divisor.
                         if (dCoefficient >= -dOne && dCoefficient <= dOne)
                         {
-                            return nanText;
+                            return sNaN;
                         }
                         // x = 2 gives ½(ln 1.5 − ln 0.5) = ½·ln 3 ≈ 0.5493.
                         dResult = dOne / dTwo * (System.Math.Log(dOne + dOne / dCoefficient, dE) - System.Math.Log(dOne - dOne / dCoefficient, dE));
@@ -569,7 +569,7 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         dCoefficient = System.Convert.ToDouble(procedureCalculate(sArgument));
                         if (dCoefficient >= -dOne && dCoefficient <= dOne)
                         {
-                            return nanText;
+                            return sNaN;
                         }
                         dResult = dOne / dTwo * (System.Math.Log(dOne + dOne / dCoefficient, dE) - System.Math.Log(dOne - dOne / dCoefficient, dE));
                         sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
@@ -588,7 +588,7 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         // The domain is (0, 1].
                         if (dCoefficient <= dSum || dCoefficient > dOne)
                         {
-                            return nanText;
+                            return sNaN;
                         }
                         // x = 1 gives ln(0 + 1) = 0; x = 0.5 gives ln(√3 + 2) ≈ 1.317.
                         dResult = System.Math.Log(System.Math.Sqrt(dOne / dCoefficient - dOne) * System.Math.Sqrt(dOne / dCoefficient + dOne) + dOne / dCoefficient, dE);
@@ -599,7 +599,7 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         dCoefficient = System.Convert.ToDouble(procedureCalculate(sArgument));
                         if (dCoefficient <= dSum || dCoefficient > dOne)
                         {
-                            return nanText;
+                            return sNaN;
                         }
                         dResult = System.Math.Log(System.Math.Sqrt(dOne / dCoefficient - dOne) * System.Math.Sqrt(dOne / dCoefficient + dOne) + dOne / dCoefficient, dE);
                         sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
@@ -1140,7 +1140,7 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                     dResult = dOne;
                     // A negative operand sets the result to 0, which the loop cannot change
                     // because the count is already below 1. The test below then turns that 0 into
-                    // nanText. Positive input never yields 0: 171! overflows to infinity rather
+                    // sNaN. Positive input never yields 0: 171! overflows to infinity rather
                     // than to zero.
                     if (dCoefficient < 0.0)
                     {
@@ -1153,14 +1153,14 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                     }
                     if (dResult == dSum)
                     {
-                        return nanText;
+                        return sNaN;
                     }
                     sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
                     // lngStepBack is the operand start in every branch: the opening bracket, the
                     // index after a delimiter, or 0, 1 or 2 near the start of sOut.
-                    firstText = sOut.Substring(0, lngStepBack);
-                    secondText = sOut.Substring(lngFactorial + 1);
-                    sOut = firstText + sReplacement + secondText;
+                    s1 = sOut.Substring(0, lngStepBack);
+                    s2 = sOut.Substring(lngFactorial + 1);
+                    sOut = s1 + sReplacement + s2;
                 }
 
                 // Start by working only with the Power.
@@ -1282,12 +1282,12 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                                 break;
                             }
                             // A plus or minus normally ends the left operand and stays outside it.
-                            // So -2^2 keeps the "-" in firstText and becomes -(4), and 5-2^2
+                            // So -2^2 keeps the "-" in s1 and becomes -(4), and 5-2^2
                             // becomes 5-(4).
                             if (sCharacter == cPlus || sCharacter == cMinus)
                             {
                                 // A sign at index 0 is left out of the operand and kept in
-                                // firstText.
+                                // s1.
                                 if (lngStepBack == 0)
                                 {
                                     lngStepBack = 1;
@@ -1347,7 +1347,7 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         // modulo 2 lies within PiRadians of 1, and the sign is then moved outside.
                         // For exponent 1/3: 1/(1/3) is 3, 3 % 2 is 1, and |1 − 1| is 0, so
                         // (−8)^(1/3) becomes −(8^(1/3)) = −2. For exponent 0.5: 1/0.5 is 2, 2 % 2
-                        // is 0, and |0 − 1| is 1, so the call returns nanText.
+                        // is 0, and |0 − 1| is 1, so the call returns sNaN.
                         dThirdArgument = System.Math.Abs(1.0 / dSecondArgument % dTwo - dOne);
                         // A reciprocal computed from a typed decimal need not land exactly on an
                         // odd integer, so the test allows a PiRadians margin instead of demanding
@@ -1358,7 +1358,7 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         }
                         else
                         {
-                            return nanText;
+                            return sNaN;
                         }
                     }
                     else
@@ -1375,9 +1375,9 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                     sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
                     // The splice uses indices rather than Replace, so an identical operator
                     // expression elsewhere in sOut waits for its own turn.
-                    firstText = sOut.Substring(0, lngStepBack);
-                    secondText = sOut.Substring(lngStepForward + 1);
-                    sOut = firstText + sReplacement + secondText;
+                    s1 = sOut.Substring(0, lngStepBack);
+                    s2 = sOut.Substring(lngStepForward + 1);
+                    sOut = s1 + sReplacement + s2;
                 }
                 // Start by working only with the Remainder.
                 while (sOut.Contains(sRemainder))
@@ -1520,9 +1520,9 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                     // is 1.5. A zero divisor gives NaN rather than an exception.
                     dResult = dFirstArgument % dSecondArgument;
                     sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
-                    firstText = sOut.Substring(0, lngStepBack);
-                    secondText = sOut.Substring(lngStepForward + 1);
-                    sOut = firstText + sReplacement + secondText;
+                    s1 = sOut.Substring(0, lngStepBack);
+                    s2 = sOut.Substring(lngStepForward + 1);
+                    sOut = s1 + sReplacement + s2;
                 }
                 // By now every function, factorial, power and remainder has become a bracketed
                 // number, so only the arithmetic is left.

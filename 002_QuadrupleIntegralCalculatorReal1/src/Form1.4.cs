@@ -17,14 +17,14 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
             string expression = sIn; // assign the string which is being processed to an internal variable in order to simplify syntax
             int position, start, end;
             //
-            if (expression.Contains(nanText))
+            if (expression.Contains(sNaN))
             {
-                // Text already holding nanText or sInfinity gives nanText without being parsed.
-                return nanText;
+                // Text already holding sNaN or sInfinity gives sNaN without being parsed.
+                return sNaN;
             }
             if (expression.Contains(sInfinity))
             {
-                return nanText;
+                return sNaN;
             }
 
             // The last left bracket has no left bracket after it, so the first right bracket after
@@ -253,8 +253,8 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                 expression.Contains(cFour + cMinus) ||
                 expression.Contains(cFive + cPlus) ||
                 expression.Contains(cFive + cMinus) ||
-                expression.Contains(digitSix + cPlus) ||
-                expression.Contains(digitSix + cMinus) ||
+                expression.Contains(cSix + cPlus) ||
+                expression.Contains(cSix + cMinus) ||
                 expression.Contains(cSeven + cPlus) ||
                 expression.Contains(cSeven + cMinus) ||
                 expression.Contains(cEight + cPlus) ||
@@ -309,7 +309,7 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                 {
                     plusIndex = found + 1;
                 }
-                found = expression.IndexOf(digitSix + cPlus);
+                found = expression.IndexOf(cSix + cPlus);
                 if (found >= 0)
                 {
                     plusIndex = found + 1;
@@ -364,7 +364,7 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                 {
                     minusIndex = foundMinus + 1;
                 }
-                foundMinus = expression.IndexOf(digitSix + cMinus);
+                foundMinus = expression.IndexOf(cSix + cMinus);
                 if (foundMinus >= 0)
                 {
                     minusIndex = foundMinus + 1;
