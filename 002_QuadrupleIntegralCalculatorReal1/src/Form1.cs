@@ -249,7 +249,7 @@ namespace QuadrupleIntegralCalculatorReal15Module1b {
       WebResponse resp = req.GetResponse();
       if ( resp == null ) return null;
       StreamReader sr = new StreamReader( resp.GetResponseStream() );
-      return sr.ReadToEnd().Trim();
+      using ( sr ) return sr.ReadToEnd().Trim();
     }
     private void clickActivation( object sender, EventArgs e ) {
       activationForm.Size = new Size( 400, 200 );
