@@ -27,7 +27,7 @@ namespace System.Management
                     // One instance for the processor, named by the first "model name" line.
                     string name = File.ReadLines("/proc/cpuinfo").Where(l => l.StartsWith("model name"))
                         .Select(l => l.Substring(l.IndexOf(':') + 1).Trim()).FirstOrDefault();
-                    instances.Add(new ManagementObject { ["Name"] = name, ["ProcessorId"] = null });
+                    instances.Add(new ManagementObject { ["Name"] = name });
                     break;
                 case "Win32_BaseBoard":
                     instances.Add(new ManagementObject
@@ -38,7 +38,7 @@ namespace System.Management
                     break;
                 case "Win32_DiskDrive":
                     foreach (string disk in Directories("/sys/block").Where(d => Directory.Exists(Path.Combine(d, "device"))))
-                        instances.Add(new ManagementObject { ["Model"] = ReadLine(Path.Combine(disk, "device", "model")), ["Signature"] = null });
+                        instances.Add(new ManagementObject { ["Model"] = ReadLine(Path.Combine(disk, "device", "model")) });
                     break;
                 case "Win32_NetworkAdapterConfiguration":
                     foreach (string adapter in Directories("/sys/class/net"))
