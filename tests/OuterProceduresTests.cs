@@ -10,8 +10,7 @@ namespace Tests
         [Fact]
         public void CallModule2ReturnsAfterTheModuleWroteItsFileAndFileToStringReadsItWhole()
         {
-            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-            Directory.CreateDirectory(folder);
+            string folder = Module1bTests.NewFolder();
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TripleIntegralCalculatorReal15Module2MT.exe"), Path.Combine(folder, "TripleIntegralCalculatorReal15Module2MT.exe"));
             string previous = Environment.CurrentDirectory;
             Environment.CurrentDirectory = folder;
