@@ -215,5 +215,15 @@ namespace Tests
         {
             Assert.Equal(expected, typeof(Form1).GetMethod("sCompileFunction", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { expression }));
         }
+
+        [Theory]
+        [InlineData("(-2)", "sProductDerivative", "(-2*x)", "x")]
+        [InlineData("-2*3*x", "sOrderProdGroup", "-2*x*3", "x")]
+        [InlineData("-b+c", "sGetRightMultiplier", "(a+1)*2-b+c")]
+        [InlineData("x^(a+1*b)", "sCombinePowers", "x^a*x^b", "x")]
+        public void SymbolicStepsKeepTheSignAndEveryFactor(string expected, string method, params object[] args)
+        {
+            Assert.Equal(expected, typeof(Form1).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, args));
+        }
     }
 }

@@ -1343,12 +1343,13 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                     else if (System.Math.Abs(dSecondArgument) < dOne && dFirstArgument < 0.0)
                     {
                         // Math.Pow returns NaN for a negative base with a fractional exponent, so
-                        // the exponent is treated as a root here. It passes only when 1/exponent
+                        // the exponent is treated as a root here. It passes only when |1/exponent|
                         // modulo 2 lies within PiRadians of 1, and the sign is then moved outside.
                         // For exponent 1/3: 1/(1/3) is 3, 3 % 2 is 1, and |1 − 1| is 0, so
-                        // (−8)^(1/3) becomes −(8^(1/3)) = −2. For exponent 0.5: 1/0.5 is 2, 2 % 2
-                        // is 0, and |0 − 1| is 1, so the call returns sNaN.
-                        dThirdArgument = System.Math.Abs(1.0 / dSecondArgument % dTwo - dOne);
+                        // (−8)^(1/3) becomes −(8^(1/3)) = −2, and (−8)^(−1/3) likewise −0.5. For
+                        // exponent 0.5: 1/0.5 is 2, 2 % 2 is 0, and |0 − 1| is 1, so the call
+                        // returns sNaN.
+                        dThirdArgument = System.Math.Abs(System.Math.Abs(1.0 / dSecondArgument) % dTwo - dOne);
                         // A reciprocal computed from a typed decimal need not land exactly on an
                         // odd integer, so the test allows a PiRadians margin instead of demanding
                         // equality.

@@ -616,6 +616,11 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                 {
                     divideAt = position;
                     position++;
+                    // A sign right after the slash belongs to the divisor and does not end it.
+                    if (text.Substring(position, 1) == cPlus || text.Substring(position, 1) == cMinus)
+                    {
+                        position++;
+                    }
                     for (; position < length; position++)
                     {
                         symbol = text.Substring(position, 1);
@@ -1070,6 +1075,18 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                 }
                 factorStart = position + 1;
                 joiner = symbol;
+            }
+            // The leading sign is part of no factor above, so a minus joins the numeric factors.
+            if (expression.Substring(0, 1) == cMinus)
+            {
+                if (numericFactors.Length > 0)
+                {
+                    numericFactors = cMinus + numericFactors;
+                }
+                else
+                {
+                    numericFactors = cMinus + cOne;
+                }
             }
             if (numericFactors.Length>0)
             {

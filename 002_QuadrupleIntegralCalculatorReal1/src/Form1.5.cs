@@ -894,6 +894,12 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
 				sReturn = sFactorVar;
 			}
 			
+			// The leading sign is part of no factor above, so a minus is put back in front.
+			if (s.Substring(0, 1) == "-")
+			{
+				sReturn = string.Concat("-", sReturn);
+			}
+			
 			return sReturn;
 			
 		}

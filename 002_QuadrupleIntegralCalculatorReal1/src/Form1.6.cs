@@ -635,7 +635,7 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
             
             nLenInput = sWithoutFirst.Length;
             
-            for (nCount = nLenInput; nCount < nLenInput; nCount++)
+            for (nCount = 0; nCount < nLenInput; nCount++)
             
             {
                 if (nCount == nLenInput - 1) { return sWithoutFirst; }
@@ -658,7 +658,7 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                 else if (c3 == "(")
                 {
                     nNumberBracketsONsum = 1;
-                    nCount -= 1;
+                    nCount += 1;
                     
                     while (nNumberBracketsONsum > 0)
                     {
@@ -1617,7 +1617,6 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
 
 
 
-                                if (sConstantMember.Length == 0) { break; }
                                 if (pIsArithmetic(sLeftMultiplier))
                                 {
                                     sLeftMultiplier = pArithmeticsCalculate(sLeftMultiplier);

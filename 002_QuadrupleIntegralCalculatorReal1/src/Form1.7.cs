@@ -120,7 +120,7 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         s = s1.Substring(0, 1);
                         if (s == "+")
                             s1 = s1.Substring(1);
-                        else
+                        else if (s1 != "0")
                             s1 = "(" + s1 + ")";
                         // A coefficient of "0", including a "+0" result, drops the whole term.
                         if (s1 != "0")
@@ -560,15 +560,15 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                             {
                                 // The sum is evaluated only when pIsArPow accepts it. A zero
                                 // result means the matched terms cancel and nothing is added, but
-                                // an empty sOtherProds becomes "0" so an input that cancels
-                                // completely returns "0".
+                                // an empty sOtherProds becomes "+0", which a later term replaces
+                                // and the clean-up turns into "0" if the input cancels completely.
                                 if (pIsArPow(s1))
                                 {
                                     s1 = this.procedureCalculate(s1);
                                     if (s1 == "0" || s1 == "+0")
                                     {
                                         if (sOtherProds.Length == 0)
-                                            sOtherProds = "0";
+                                            sOtherProds = "+0";
                                         bRepeat = s1p.Length > 0;
                                         break;
                                     }
