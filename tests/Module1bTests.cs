@@ -188,6 +188,8 @@ namespace Tests
             Func<string, object[], double> call = (name, args) => (double)w.GetMethod(name).Invoke(null, args);
             double x = 0.3, y = 0.4, z = 0.5, v = 0.2;
             Assert.Equal(x * x + Math.Exp(y) + Math.PI * Math.Sin(z) + Math.Asin(v) + Math.Atan(1 / v), call("f", new object[] { x, y, z, v }), 12);
+            Assert.Equal(-Math.Log(2e8), call("Asinh", new object[] { -1e8 }), 12);
+            Assert.Equal(-Math.Log(2e8), call("Acsch", new object[] { -1e-8 }), 12);
             Assert.Equal(-Math.Sqrt(0.91), call("b21", new object[] { x }), 12);
             Assert.Equal(Math.Sqrt(0.91), call("b22", new object[] { x }), 12);
             Assert.Equal(-Math.Sqrt(0.75), call("b31", new object[] { x, y }), 12);

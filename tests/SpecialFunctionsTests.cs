@@ -30,6 +30,8 @@ namespace Tests
                 Assert.Equal(x, Math.Sinh(Asinh(x)), 12);
                 Assert.Equal(x, 1 / Math.Sinh(Acsch(x)), 12);
             }
+            Assert.Equal(-Math.Log(2e8), Asinh(-1e8), 12);
+            Assert.Equal(-Math.Log(2e8), Acsch(-1e-8), 12);
             Assert.Equal(2.5, Math.Cosh(Acosh(2.5)), 12);
             Assert.Equal(0.5, Math.Tanh(Atanh(0.5)), 12);
             Assert.Equal(-3, 1 / Math.Tanh(Actgh(-3)), 12);

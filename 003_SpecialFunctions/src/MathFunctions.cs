@@ -62,7 +62,8 @@ namespace SpecialFunctions
 
 
         public static Double Asinh(Double x) {
-
+            // Odd: a negative x is mirrored, since x + Sqrt(x * x + 1) cancels to 0 for large -x.
+            if (x < 0) return -Asinh(-x);
             return Ln(x + Sqrt(x * x + 1d));
 
         }
@@ -86,7 +87,8 @@ namespace SpecialFunctions
             return Ln(Sqrt(1d/x-1d)*Sqrt(1d/x+1d)+1d/x);
         }
         public static Double Acsch(Double x) {
-            // For x < 0 the argument stays positive, since the root always exceeds |1/x|.
+            // Odd: a negative x is mirrored, since the root and 1/x cancel to 0 for small -x.
+            if (x < 0) return -Acsch(-x);
             return Ln(Sqrt(1d+1d/(x*x))+1d/x);
         }
         public static Double Sin(Double x) {
