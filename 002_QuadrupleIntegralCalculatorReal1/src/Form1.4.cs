@@ -617,7 +617,8 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                     divideAt = position;
                     position++;
                     // A sign right after the slash belongs to the divisor and does not end it.
-                    if (text.Substring(position, 1) == cPlus || text.Substring(position, 1) == cMinus)
+                    symbol = text.Substring(position, 1);
+                    if (symbol == cPlus || symbol == cMinus)
                     {
                         position++;
                     }
