@@ -1,14 +1,5 @@
 using System;
-using System.Linq;
-using System.Management;
-using System.Runtime;
 using System.Windows.Forms;
-using System.Drawing.Imaging;
-using static System.Math;
-using static System.Net.Mime.MediaTypeNames;
-using static System.Windows.Forms.LinkLabel;
-using System.Web;
-using System.Media;
 
 namespace QuadrupleIntegralCalculatorReal15Module1b
 {

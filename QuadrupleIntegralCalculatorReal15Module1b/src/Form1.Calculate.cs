@@ -1,8 +1,5 @@
 using System;
 using System.Windows.Forms;
-using System.Security.Cryptography;
-using System.Web;
-using System.Management;
 
 namespace QuadrupleIntegralCalculatorReal15Module1b
 {

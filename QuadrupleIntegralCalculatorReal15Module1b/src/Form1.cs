@@ -7,7 +7,6 @@ using System.Text;
 using System.Management;
 using System.IO;
 using System.Net;
-using Microsoft.Win32;
 using System.Web;
 using System.ComponentModel;
 namespace QuadrupleIntegralCalculatorReal15Module1b {
