@@ -13,12 +13,12 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
         /// </summary>
         private string sOpenBrackets(string sInput) 
         {
-            string sPassThrough = string.Empty; string sResult = string.Empty, sMemberPower = string.Empty, sRemember = string.Empty, sLeftExpression = string.Empty, sRightExpression = string.Empty, sSymbol = string.Empty, sExpression = string.Empty, sFirstMember = string.Empty; ;
+            string sResult = string.Empty, sMemberPower = string.Empty, sRemember = string.Empty, sSymbol = string.Empty;
 
             string sProductLeft, sProductRight, sStringRightMemberSum, sChunk, sBeforChunk, sAfterChunk;
             int nSumBracket, nSumBracketLength, nCount, nCountLength, nNumberBracketsONsum, nCountChunk, nPositionMultiplication;
 
-            bool bCheckO = true, bCheckN = true, bCheckM = true, bCheckL = true, bCheckK = false;
+            bool bCheckO = true, bCheckN = true, bCheckM = true, bCheckL = true;
 
             sResult = sInput;
             //Kill brackets outside the input expression sequence:
@@ -44,7 +44,6 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
 
 
 
-                bCheckK = false; // '  to act on (A)(B), (A)*(B)and*(A)(B)
 
                 nCount = 0;
 
@@ -154,7 +153,6 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                 // This pass opens a bracket preceded by '-', provided it is a whole term: it is
                 // followed by '+', '-' or the end.
                 bCheckN = false;
-                bCheckK = false;  // // Some brackets are preceded by negative signs
 
                 //' 'First member of the sum is (),adn it would pass + and -Check Sum ,But the first is actually . In this case, delete"-"and()
 
@@ -681,11 +679,9 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
         /// </summary>
         private string sOpenAllPowers(string sInput) 
         {
-            string sChunk, sBase, sSubchunk, sBefchunk, sAftchunk, sAfterChunk, sBeforChunk, sResult = string.Empty, sMemberPower = string.Empty, sRemember = string.Empty, sStringToBracket = string.Empty, sExpression = string.Empty, sChunk1 = string.Empty;
+            string sChunk, sSubchunk, sResult = string.Empty, sMemberPower = string.Empty, sRemember = string.Empty, sStringToBracket = string.Empty, sChunk1 = string.Empty;
             string sExponent;
-            string  sSymbol, sSumMember, sSum;
-            int nSumBracket, nSumBracketLength, nCount, nPositionSymbol, nCountLength, nNumberBracketsONsum, nCurrentPosition, nCount2, nCurrentPositionn;
-            bool bChecked;
+            int nSumBracketLength, nCount, nPositionSymbol, nNumberBracketsONsum, nCurrentPosition;
 
             sResult = sInput;
             sResult = sRemoveExternalBrackets(sResult);
@@ -874,14 +870,14 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
         /// </summary>
         private bool bIsSum(string sInput) {
 
-            string sChunk, sBase, sMemberPower, sExponent;
+            string sChunk, sMemberPower, sExponent;
 
             bool bResult = false;
 
 
 
             int nSumBracket = sInput.Length, nCount;
-            int nCount1, nNumberBracketsONsum;
+            int nNumberBracketsONsum;
 
             sChunk = sInput;
 
@@ -943,9 +939,9 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
         /// </summary>
         private string sOpenPower(string sBase, string sExponent){
 
-            string sChunk, sLeftPower, sMemberPower, sSubchunk, sResult = string.Empty, sMemberPowe = string.Empty, sRemember = string.Empty, sStringToBracket = string.Empty, sExpression = string.Empty, sChunk1 = string.Empty, sExponentt = string.Empty, sStringRightFactor = string.Empty;
+            string sLeftPower, sMemberPower, sSubchunk, sResult = string.Empty, sChunk1 = string.Empty, sExponentt = string.Empty, sStringRightFactor = string.Empty;
             string sFirstMember; bool bIsArithm;
-            int nSumBracket, nSumBracketLength, nCount, nPositionSymbol, nCountLength, nNumberBracketsONsum, nCurrentPosition;
+            int nSumBracketLength, nCount, nPositionSymbol, nNumberBracketsONsum, nCurrentPosition;
 
             bIsArithm = pIsArithmetic(sExponent);
 
@@ -1123,7 +1119,7 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
         /// </summary>
         private string sCheckIfProduct(string sInput){
 
-            string c2, c3, c4, sChunk1, sChunk = string.Empty;
+            string c2, c3, c4, sChunk = string.Empty;
 
 
             c2 = sInput;
@@ -1230,14 +1226,14 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
         /// </summary>
         private string sCombinePowers(string sInput, string stringX){
 
-            string sFirstFactor = string.Empty, c2, sMember = string.Empty, c4;
+            string sFirstFactor = string.Empty, c2, sMember = string.Empty;
 
-            string sSum = string.Empty, sResult = string.Empty, sMemberPower = string.Empty, sStringToBracket4, sRemember = string.Empty, sExpression = string.Empty, sConstantMember = string.Empty, sSumNew, sFirsFact, sLeftMultiplier = string.Empty;
+            string sMemberPower = string.Empty, sRemember = string.Empty, sConstantMember = string.Empty, sLeftMultiplier = string.Empty;
 
-            string sChunk = string.Empty; string  sLeftExpression = string.Empty; string sSumOld = string.Empty; string sXPower = string.Empty;
+            string sChunk = string.Empty; string sSumOld = string.Empty; string sXPower = string.Empty;
             string sMemberSum, sExponentt;
             
-            int nSumBracket, nSumBracketLength, nCount, nPositionSymbol, nCountLength, nNumberBracketsONsum, nCurrentPosition, nCount2;
+            int nSumBracket, nCount, nPositionSymbol, nNumberBracketsONsum, nCurrentPosition;
 
             bool bIsFirst = true;
 
