@@ -17,15 +17,15 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
             string sRow1 = string.Empty;
             string sRow2 = string.Empty;
             int lngFactorial, lngStepBack, lngStepForward, lngBracketIndex;
-            double dResult, dFirstArgument, dSecondArgument, dThirdArgument, dCoefficient, dSum;
-            // dSum is never changed and serves as zero throughout: as a loop start, an empty sum,
-            // the factorial marker, and a domain bound.
-            dSum = 0.0;
+            double dResult, dFirstArgument, dSecondArgument, dThirdArgument, dCoefficient, dZero;
+            // dZero is never changed: it serves as a loop start, an empty sum, the factorial
+            // marker, and a domain bound.
+            dZero = 0.0;
             double dOne = 1.0;
             double dTwo = 2.0;
             // Tolerance for the odd-root test in the power step; it has no other use in this
             // method.
-            double PiRadians = 1e-13;
+            double dTolerance = 1e-13;
             // Plain arithmetic needs none of the scanning below.
             if (pIsArithmetic(sIn))
             {
@@ -86,7 +86,7 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                     else
                     {
                         dResult = dOne;
-                        for (double i = dSum; i < dSecondArg; i += 1.0)
+                        for (double i = dZero; i < dSecondArg; i += dOne)
                         {
                             // This is the falling product n(n−1)…(n−k+1). (5;2) gives 5·4 = 20.
                             // (3;5) reaches the factor 0 and gives 0.
@@ -135,7 +135,7 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                     else
                     {
                         dResult = dOne;
-                        for (double i = dSum; i < dSecondArg; i += 1.0)
+                        for (double i = dZero; i < dSecondArg; i += dOne)
                         {
                             // Dividing at each step keeps the running value equal to C(n, i+1), so
                             // it stays an integer for integer n. For (5;2) the value goes to 5,
@@ -183,7 +183,7 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                     else
                     {
                         dResult = dOne;
-                        for (double i = dSum; i < dSecondArg; i += 1.0)
+                        for (double i = dZero; i < dSecondArg; i += dOne)
                         {
                             dResult = dResult * (dFirstArg - i) / (i + dOne);
                         }
@@ -241,12 +241,12 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                     else
                     {
                         dResult = dOne;
-                        for (double i = dSum; i < dSecondArg; i += 1.0)
+                        for (double i = dZero; i < dSecondArg; i += dOne)
                         {
                             // Each factor is (1 − q^(n−i)) / (1 − q^(i+1)), where q is the third
                             // argument. For (4;2;2): i=0 gives (1−16)/(1−2) = 15, and i=1 gives
                             // 15·(1−8)/(1−4) = 35.
-                            dResult = dResult * (dOne - System.Math.Pow(dThirdArg, dFirstArg - i)) / (dOne - System.Math.Pow(dThirdArg, i + 1.0));
+                            dResult = dResult * (dOne - System.Math.Pow(dThirdArg, dFirstArg - i)) / (dOne - System.Math.Pow(dThirdArg, i + dOne));
                         }
                     }
                     sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
@@ -355,11 +355,11 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                     if (dFirstArg > dSecondArg)
                     {
                         // A lower bound above the upper bound gives the empty sum, 0.
-                        dResult = dSum;
+                        dResult = dZero;
                     }
                     else
                     {
-                        dResult = dSum;
+                        dResult = dZero;
                         lngStepBack = System.Convert.ToInt32(dFirstArg);
                         lngStepForward = System.Convert.ToInt32(dSecondArg);
                         for (int i = lngStepBack; i <= lngStepForward; i++)
@@ -583,7 +583,7 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                     {
                         dCoefficient = System.Convert.ToDouble(pArithmeticsCalculate(sArgument));
                         // The domain is (0, 1].
-                        if (dCoefficient <= dSum || dCoefficient > dOne)
+                        if (dCoefficient <= dZero || dCoefficient > dOne)
                         {
                             return sNaN;
                         }
@@ -594,7 +594,7 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                     else
                     {
                         dCoefficient = System.Convert.ToDouble(procedureCalculate(sArgument));
-                        if (dCoefficient <= dSum || dCoefficient > dOne)
+                        if (dCoefficient <= dZero || dCoefficient > dOne)
                         {
                             return sNaN;
                         }
@@ -696,13 +696,13 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                     {
                         dCoefficient = System.Convert.ToDouble(pArithmeticsCalculate(sArgument));
                         // x = 0 gives infinity, because double division by zero does not throw.
-                        dResult = 1.0 / System.Math.Tanh(dCoefficient);
+                        dResult = dOne / System.Math.Tanh(dCoefficient);
                         sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
                     }
                     else
                     {
                         dCoefficient = System.Convert.ToDouble(procedureCalculate(sArgument));
-                        dResult = 1.0 / System.Math.Tanh(dCoefficient);
+                        dResult = dOne / System.Math.Tanh(dCoefficient);
                         sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
                     }
                     sOut = sOut.Replace(sResult, sReplacement);
@@ -945,13 +945,13 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                     {
                         dCoefficient = System.Convert.ToDouble(pArithmeticsCalculate(sArgument));
                         // x = π/4 gives 1.
-                        dResult = 1.0 / System.Math.Tan(dCoefficient);
+                        dResult = dOne / System.Math.Tan(dCoefficient);
                         sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
                     }
                     else
                     {
                         dCoefficient = System.Convert.ToDouble(procedureCalculate(sArgument));
-                        dResult = 1.0 / System.Math.Tan(dCoefficient);
+                        dResult = dOne / System.Math.Tan(dCoefficient);
                         sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
                     }
                     sOut = sOut.Replace(sResult, sReplacement);
@@ -1139,16 +1139,16 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                     // because the count is already below 1. The test below then turns that 0 into
                     // sNaN. Positive input never yields 0: 171! overflows to infinity rather
                     // than to zero.
-                    if (dCoefficient < 0.0)
+                    if (dCoefficient < dZero)
                     {
-                        dResult = dSum;
+                        dResult = dZero;
                     }
                     while (dCoefficient > dOne)
                     {
                         dResult = dResult * dCoefficient;
-                        dCoefficient += -1.0;
+                        dCoefficient += -dOne;
                     }
-                    if (dResult == dSum)
+                    if (dResult == dZero)
                     {
                         return sNaN;
                     }
@@ -1333,24 +1333,24 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
 
                     // An exponent of exactly zero gives 1 before any other test, so 0^0 and (−5)^0
                     // both become 1.
-                    if (dSecondArgument == dSum)
+                    if (dSecondArgument == dZero)
                     {
                         dResult = dOne;
                     }
-                    else if (System.Math.Abs(dSecondArgument) < dOne && dFirstArgument < 0.0)
+                    else if (System.Math.Abs(dSecondArgument) < dOne && dFirstArgument < dZero)
                     {
                         // Math.Pow returns NaN for a negative base with a fractional exponent, so
                         // the exponent is treated as a root here. It passes only when |1/exponent|
-                        // modulo 2 lies within PiRadians of 1, and the sign is then moved outside.
+                        // modulo 2 lies within dTolerance of 1, and the sign is then moved outside.
                         // For exponent 1/3: 1/(1/3) is 3, 3 % 2 is 1, and |1 − 1| is 0, so
                         // (−8)^(1/3) becomes −(8^(1/3)) = −2, and (−8)^(−1/3) likewise −0.5. For
                         // exponent 0.5: 1/0.5 is 2, 2 % 2 is 0, and |0 − 1| is 1, so the call
                         // returns sNaN.
-                        dThirdArgument = System.Math.Abs(System.Math.Abs(1.0 / dSecondArgument) % dTwo - dOne);
+                        dThirdArgument = System.Math.Abs(System.Math.Abs(dOne / dSecondArgument) % dTwo - dOne);
                         // A reciprocal computed from a typed decimal need not land exactly on an
-                        // odd integer, so the test allows a PiRadians margin instead of demanding
+                        // odd integer, so the test allows a dTolerance margin instead of demanding
                         // equality.
-                        if (dThirdArgument < PiRadians)
+                        if (dThirdArgument < dTolerance)
                         {
                             dResult = -System.Math.Pow(-dFirstArgument, dSecondArgument);
                         }

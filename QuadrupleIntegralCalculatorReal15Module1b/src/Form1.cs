@@ -149,8 +149,8 @@ namespace QuadrupleIntegralCalculatorReal15Module1b {
     private String sLogTen = "log";
     private String sLogA = "lg";
     private String sNaturalLog = "ln";
-    private Double dE = 2.718281828459045;
-    private Double dPi = 3.141592653589793;
+    private Double dE = Math.E;
+    private Double dPi = Math.PI;
     private CultureInfo invariantCulture = CultureInfo.InvariantCulture;
     private Form chooseAction = new Form();
     private Form activationForm = new Form();
