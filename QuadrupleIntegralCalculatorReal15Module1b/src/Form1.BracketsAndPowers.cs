@@ -15,10 +15,10 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
         {
             string sResult = string.Empty, sMemberPower = string.Empty, sRemember = string.Empty, sSymbol = string.Empty;
 
-            string sProductLeft, sProductRight, sStringRightMemberSum, sChunk, sBeforChunk, sAfterChunk;
+            string sSum, sCoef, sStringRightMemberSum, sChunk, sBeforChunk, sAfterChunk;
             int nSumBracket, nSumBracketLength, nCount, nCountLength, nNumberBracketsONsum, nCountChunk, nPositionMultiplication;
 
-            bool bCheckO = true, bCheckN = true, bCheckM = true, bCheckL = true;
+            bool bOpenedAfterPlus = true, bOpenedAfterMinus = true, bMultipliedFromLeft = true, bMultipliedFromRight = true;
 
             sResult = sInput;
             //Kill brackets outside the input expression sequence:
@@ -30,10 +30,10 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
 
             // The flags start true so the first round always runs. Each pass sets its flag only
             // when it rewrote sResult, so the loop stops after a full round with no change.
-            while (bCheckO || bCheckN || bCheckM || bCheckL)
+            while (bOpenedAfterPlus || bOpenedAfterMinus || bMultipliedFromLeft || bMultipliedFromRight)
             {
                 // to open brackets
-                bCheckO = false;
+                bOpenedAfterPlus = false;
 
                 //verify that the brackets are balanced in the expression
                 nCheckBrackets(sResult);
@@ -94,17 +94,17 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                           
                             // A bracket that closes on the last character is the last term, and
                             // there is no following character to read.
-                            if (nCount >= nSumBracketLength - 1){ bCheckO = true;}
+                            if (nCount >= nSumBracketLength - 1){ bOpenedAfterPlus = true;}
                             
                             else {nCount += 1;sMemberPower = sResult.Substring(nCount, 1);}
 
                             //' nCount+1 was because of one more prev. operation
 
-                            if (sMemberPower  == "+" || sMemberPower  == "-" || bCheckO){
+                            if (sMemberPower  == "+" || sMemberPower  == "-" || bOpenedAfterPlus){
 
                                 // Both branches give the index just past ')'. The slice below
                                 // subtracts 2 so that both brackets are dropped.
-                                if (bCheckO) { nNumberBracketsONsum = nCount + 1; } 
+                                if (bOpenedAfterPlus) { nNumberBracketsONsum = nCount + 1; } 
 
                                 else { nNumberBracketsONsum = nCount; }
 
@@ -128,12 +128,12 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                                 }
 
 
-                                if (bCheckO){ sAfterChunk = string.Empty; }else { sAfterChunk = sResult.Substring(nNumberBracketsONsum); }
+                                if (bOpenedAfterPlus){ sAfterChunk = string.Empty; }else { sAfterChunk = sResult.Substring(nNumberBracketsONsum); }
 
                                 sResult = sBeforChunk + sChunk + sAfterChunk;
 
 
-                                bCheckO = true;
+                                bOpenedAfterPlus = true;
 
                                 // Only one bracket is opened per pass. All the indices after the
                                 // cut are stale, so the scan restarts in the next round.
@@ -152,7 +152,7 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
 
                 // This pass opens a bracket preceded by '-', provided it is a whole term: it is
                 // followed by '+', '-' or the end.
-                bCheckN = false;
+                bOpenedAfterMinus = false;
 
                 //' 'First member of the sum is (),adn it would pass + and -Check Sum ,But the first is actually . In this case, delete"-"and()
 
@@ -196,15 +196,15 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
 
                      
 
-                        if (nCount >= nSumBracketLength - 1) {bCheckN = true;}
+                        if (nCount >= nSumBracketLength - 1) {bOpenedAfterMinus = true;}
                         else {nCount += 1;sMemberPower = sResult.Substring(nCount, 1);}
                         //' nCount+1 was because of one more prev. operation
 
-                        if (sMemberPower == "+" || sMemberPower == "-" || bCheckN){
+                        if (sMemberPower == "+" || sMemberPower == "-" || bOpenedAfterMinus){
 
                             // Unlike the pass above, this is the index of ')' itself, so the slice
                             // below subtracts 1.
-                            if (bCheckN) { nNumberBracketsONsum = nCount; }  else { nNumberBracketsONsum = nCount - 1; }
+                            if (bOpenedAfterMinus) { nNumberBracketsONsum = nCount; }  else { nNumberBracketsONsum = nCount - 1; }
 
 
                             sBeforChunk = sResult.Substring(0, nSumBracket - 1); //The length of the sum item brackets and the rest of the expression
@@ -219,7 +219,7 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
 
                             sResult = sBeforChunk + sChunk + sAfterChunk;
 
-                            bCheckN = true;
+                            bOpenedAfterMinus = true;
 
                             break;
                         }
@@ -236,7 +236,7 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
 
 
                 //''''''''''''''''''''' sMemberPower   (.)with*(.) Expand
-                bCheckM = false;
+                bMultipliedFromLeft = false;
                 // nCountChunk is the index where the current term starts, just after the last
                 // top-level '+' or '-'. It starts at 0 for the first term.
                 nCountChunk = 0;
@@ -301,17 +301,17 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                             {
                                 sBeforChunk = sResult.Substring(0, nCountChunk);
 
-                                sProductLeft = sResult.Substring(nSumBracket + 1, nPositionMultiplication - nSumBracket - 1);
+                                sSum = sResult.Substring(nSumBracket + 1, nPositionMultiplication - nSumBracket - 1);
 
                                 sAfterChunk = sResult.Substring(nPositionMultiplication + 1);
 
                                 // For a+2*(b+c)-d: nCountChunk=2 and nSumBracket=4, so
-                                // sProductRight is "2*" (the left factor, trailing '*' included).
-                                // sProductLeft is "b+c", sBeforChunk is "a+" and sAfterChunk is
+                                // sCoef is "2*" (the left factor, trailing '*' included).
+                                // sSum is "b+c", sBeforChunk is "a+" and sAfterChunk is
                                 // "-d".
-                                sProductRight = sResult.Substring(nCountChunk, nSumBracket - nCountChunk);
+                                sCoef = sResult.Substring(nCountChunk, nSumBracket - nCountChunk);
 
-                                sStringRightMemberSum = sLeftCoefProdSum(sProductRight, sProductLeft);
+                                sStringRightMemberSum = sLeftCoefProdSum(sCoef, sSum);
 
                                 if (sBeforChunk.Length > 0 || sAfterChunk.Length > 0)
                                 {
@@ -325,7 +325,7 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
 
                                 else { sResult = sStringRightMemberSum; }
 
-                                bCheckM = true;
+                                bMultipliedFromLeft = true;
 
                                 break;
                             }
@@ -377,7 +377,7 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
 
 
                 //''''''''''''''''''''( .)with  '  the last sequential try             sResult += "*"  
-                bCheckL = false;
+                bMultipliedFromRight = false;
 
                 nCountChunk = 0;  // It is necessary to select the items separated by other signs from the left and from the right
                 nCount = 0;
@@ -501,15 +501,15 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                                 sAfterChunk = sResult.Substring(nCountChunk + 1);
 
                                 // For (a+b)*c+d: ')' is at 4 and the term ends at 6, so
-                                // sProductRight is Substring(5, 2)="*c", sChunk is "a+b" and
+                                // sCoef is Substring(5, 2)="*c", sChunk is "a+b" and
                                 // sAfterChunk is "+d".
-                                sProductRight = sResult.Substring(nNumberBracketsONsum + 1, nCountChunk - nNumberBracketsONsum);
+                                sCoef = sResult.Substring(nNumberBracketsONsum + 1, nCountChunk - nNumberBracketsONsum);
 
                                 // A bracket with nothing on its right, as in (a+b)+c, has no
                                 // factor to multiply. It is left for the first pass to open.
-                                if (sProductRight.Length <= 0) { break; }
+                                if (sCoef.Length <= 0) { break; }
 
-                                sStringRightMemberSum = sRightCoefProdSum(sChunk, sProductRight);
+                                sStringRightMemberSum = sRightCoefProdSum(sChunk, sCoef);
 
                                 if (sBeforChunk.Length > 0 || sAfterChunk.Length > 0)
                                 {
@@ -523,7 +523,7 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
 
 
 
-                                bCheckL = true; 
+                                bMultipliedFromRight = true; 
 
                                 break;
 
