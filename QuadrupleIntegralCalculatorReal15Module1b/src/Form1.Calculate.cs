@@ -13,7 +13,7 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
         /// </summary>
         private string procedureCalculate(string sIn)
         {
-            string sOut, sArgument, sResult, sReplacement, sCharacter;
+            string sOut, sArgument, sReplaced, sReplacement, sCharacter;
             string sRow1 = string.Empty;
             string sRow2 = string.Empty;
             int lngFactorial, lngStepBack, lngStepForward, lngBracketIndex;
@@ -47,7 +47,7 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                     sArgument = pGetArg(sOut, nfb);
                     // This rebuilt text must match sOut exactly for Replace to remove the call.
                     // The loop ends only once no call text remains.
-                    sResult = sPermutation + cLeftBracket + sArgument + cRightBracket;
+                    sReplaced = sPermutation + cLeftBracket + sArgument + cRightBracket;
                     // The split is at the first semicolon, so the first argument cannot contain
                     // one, while the second may. An argument with no semicolon gives −1 here, and
                     // Substring throws ArgumentOutOfRangeException.
@@ -96,14 +96,14 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                     sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
                     // Replace changes every identical call at once, so a repeated call is computed
                     // only once.
-                    sOut = sOut.Replace(sResult, sReplacement);
+                    sOut = sOut.Replace(sReplaced, sReplacement);
                 }
                 // Continue by working only with the Combination.
                 while (sOut.Contains(sCombination))
                 {
                     nfb = sOut.IndexOf(sCombination);
                     sArgument = pGetArg(sOut, nfb);
-                    sResult = sCombination + cLeftBracket + sArgument + cRightBracket;
+                    sReplaced = sCombination + cLeftBracket + sArgument + cRightBracket;
                     lngBracketIndex = sArgument.IndexOf(sSemicolon);
                     sFirstArg = sArgument.Substring(0, lngBracketIndex);
                     sSecondArg = sArgument.Substring(lngBracketIndex + 1);
@@ -144,14 +144,14 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         }
                     }
                     sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
-                    sOut = sOut.Replace(sResult, sReplacement);
+                    sOut = sOut.Replace(sReplaced, sReplacement);
                 }
                 // Continue by working only with the operator Newtonian().
                 while (sOut.Contains(sNewtonian + cLeftBracket))
                 {
                     nfb = sOut.IndexOf(sNewtonian);
                     sArgument = pGetArg(sOut, nfb);
-                    sResult = sNewtonian + cLeftBracket + sArgument + cRightBracket;
+                    sReplaced = sNewtonian + cLeftBracket + sArgument + cRightBracket;
                     lngBracketIndex = sArgument.IndexOf(sSemicolon);
                     sFirstArg = sArgument.Substring(0, lngBracketIndex);
                     sSecondArg = sArgument.Substring(lngBracketIndex + 1);
@@ -189,14 +189,14 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         }
                     }
                     sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
-                    sOut = sOut.Replace(sResult, sReplacement);
+                    sOut = sOut.Replace(sReplaced, sReplacement);
                 }
                 // Continue by working only with the operator Gaussian().
                 while (sOut.Contains(sGaussian))
                 {
                     nfb = sOut.IndexOf(sGaussian);
                     sArgument = pGetArg(sOut, nfb);
-                    sResult = sGaussian + cLeftBracket + sArgument + cRightBracket;
+                    sReplaced = sGaussian + cLeftBracket + sArgument + cRightBracket;
                     lngBracketIndex = sArgument.IndexOf(sSemicolon);
                     // The three arguments are split at the first two semicolons, so only the third
                     // may contain more semicolons.
@@ -250,14 +250,14 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         }
                     }
                     sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
-                    sOut = sOut.Replace(sResult, sReplacement);
+                    sOut = sOut.Replace(sReplaced, sReplacement);
                 }
                 // Continue by working only with the Product.
                 while (sOut.Contains(sProduct))
                 {
                     nfb = sOut.IndexOf(sProduct);
                     sArgument = pGetArg(sOut, nfb);
-                    sResult = sProduct + cLeftBracket + sArgument + cRightBracket;
+                    sReplaced = sProduct + cLeftBracket + sArgument + cRightBracket;
                     lngBracketIndex = sArgument.IndexOf(sSemicolon);
                     sFirstArg = sArgument.Substring(0, lngBracketIndex);
                     sRow2 = sArgument.Substring(lngBracketIndex + 1);
@@ -318,14 +318,14 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         }
                     }
                     sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
-                    sOut = sOut.Replace(sResult, sReplacement);
+                    sOut = sOut.Replace(sReplaced, sReplacement);
                 }
                 // Continue by working only with the Summation.
                 while (sOut.Contains(sSigma))
                 {
                     nfb = sOut.IndexOf(sSigma);
                     sArgument = pGetArg(sOut, nfb);
-                    sResult = sSigma + cLeftBracket + sArgument + cRightBracket;
+                    sReplaced = sSigma + cLeftBracket + sArgument + cRightBracket;
                     lngBracketIndex = sArgument.IndexOf(sSemicolon);
                     sFirstArg = sArgument.Substring(0, lngBracketIndex);
                     sRow2 = sArgument.Substring(lngBracketIndex + 1);
@@ -381,14 +381,14 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         }
                     }
                     sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
-                    sOut = sOut.Replace(sResult, sReplacement);
+                    sOut = sOut.Replace(sReplaced, sReplacement);
                 }
                 // Continue by working only with the Decimal Logarithm.
                 while (sOut.Contains(sLogTen))
                 {
                     nfb = sOut.IndexOf(sLogTen);
                     sArgument = pGetArg(sOut, nfb);
-                    sResult = sLogTen + cLeftBracket + sArgument + cRightBracket;
+                    sReplaced = sLogTen + cLeftBracket + sArgument + cRightBracket;
                     if (pIsArithmetic(sArgument))
                     {
                         dCoefficient = System.Convert.ToDouble(pArithmeticsCalculate(sArgument));
@@ -403,14 +403,14 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         dResult = System.Math.Log10(dCoefficient);
                         sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
                     }
-                    sOut = sOut.Replace(sResult, sReplacement);
+                    sOut = sOut.Replace(sReplaced, sReplacement);
                 }
                 // Continue by working only with the Natural Logarithm.
                 while (sOut.Contains(sNaturalLog))
                 {
                     nfb = sOut.IndexOf(sNaturalLog);
                     sArgument = pGetArg(sOut, nfb);
-                    sResult = sNaturalLog + cLeftBracket + sArgument + cRightBracket;
+                    sReplaced = sNaturalLog + cLeftBracket + sArgument + cRightBracket;
                     if (pIsArithmetic(sArgument))
                     {
                         dCoefficient = System.Convert.ToDouble(pArithmeticsCalculate(sArgument));
@@ -424,14 +424,14 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         dResult = System.Math.Log(dCoefficient, dE);
                         sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
                     }
-                    sOut = sOut.Replace(sResult, sReplacement);
+                    sOut = sOut.Replace(sReplaced, sReplacement);
                 }
                 // Continue by working only with the Logarithm to an arbitrary base.
                 while (sOut.Contains(sLogA))
                 {
                     nfb = sOut.IndexOf(sLogA);
                     sArgument = pGetArg(sOut, nfb);
-                    sResult = sLogA + cLeftBracket + sArgument + cRightBracket;
+                    sReplaced = sLogA + cLeftBracket + sArgument + cRightBracket;
                     lngBracketIndex = sArgument.IndexOf(sSemicolon);
                     sRow1 = sArgument.Substring(0, lngBracketIndex);
                     sRow2 = sArgument.Substring(lngBracketIndex + 1);
@@ -455,7 +455,7 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                     // 3.
                     dResult = System.Math.Log(dSecondArgument, dFirstArgument);
                     sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
-                    sOut = sOut.Replace(sResult, sReplacement);
+                    sOut = sOut.Replace(sReplaced, sReplacement);
 
                 }
                 // Continue by working only with the Argumented Hyperbolic Sine.
@@ -463,7 +463,7 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                 {
                     nfb = sOut.IndexOf(sArcsinh);
                     sArgument = pGetArg(sOut, nfb);
-                    sResult = sArcsinh + cLeftBracket + sArgument + cRightBracket;
+                    sReplaced = sArcsinh + cLeftBracket + sArgument + cRightBracket;
                     if (pIsArithmetic(sArgument))
                     {
                         dCoefficient = System.Convert.ToDouble(pArithmeticsCalculate(sArgument));
@@ -477,14 +477,14 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         dResult = System.Math.Log(dCoefficient + System.Math.Sqrt(dCoefficient * dCoefficient + dOne), dE);
                         sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
                     }
-                    sOut = sOut.Replace(sResult, sReplacement);
+                    sOut = sOut.Replace(sReplaced, sReplacement);
                 }
                 // Continue by working only with the Argumented Hyperbolic Cosine.
                 while (sOut.Contains(sArccosh))
                 {
                     nfb = sOut.IndexOf(sArccosh);
                     sArgument = pGetArg(sOut, nfb);
-                    sResult = sArccosh + cLeftBracket + sArgument + cRightBracket;
+                    sReplaced = sArccosh + cLeftBracket + sArgument + cRightBracket;
                     if (pIsArithmetic(sArgument))
                     {
                         dCoefficient = System.Convert.ToDouble(pArithmeticsCalculate(sArgument));
@@ -509,14 +509,14 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         dResult = System.Math.Log(dCoefficient + System.Math.Sqrt(dCoefficient - dOne) * System.Math.Sqrt(dCoefficient + dOne), dE);
                         sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
                     }
-                    sOut = sOut.Replace(sResult, sReplacement);
+                    sOut = sOut.Replace(sReplaced, sReplacement);
                 }
                 // Continue by working only with the Argumented Hyperbolic Tangent.
                 while (sOut.Contains(sArctanh))
                 {
                     nfb = sOut.IndexOf(sArctanh);
                     sArgument = pGetArg(sOut, nfb);
-                    sResult = sArctanh + cLeftBracket + sArgument + cRightBracket;
+                    sReplaced = sArctanh + cLeftBracket + sArgument + cRightBracket;
                     if (pIsArithmetic(sArgument))
                     {
                         dCoefficient = System.Convert.ToDouble(pArithmeticsCalculate(sArgument));
@@ -540,14 +540,14 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         dResult = dOne / dTwo * (System.Math.Log(dOne + dCoefficient, dE) - System.Math.Log(dOne - dCoefficient, dE));
                         sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
                     }
-                    sOut = sOut.Replace(sResult, sReplacement);
+                    sOut = sOut.Replace(sReplaced, sReplacement);
                 }
                 // Continue by working only with the Argumented Hyperbolic Cotangent.
                 while (sOut.Contains(sArcctgh))
                 {
                     nfb = sOut.IndexOf(sArcctgh);
                     sArgument = pGetArg(sOut, nfb);
-                    sResult = sArcctgh + cLeftBracket + sArgument + cRightBracket;
+                    sReplaced = sArcctgh + cLeftBracket + sArgument + cRightBracket;
                     if (pIsArithmetic(sArgument))
                     {
                         dCoefficient = System.Convert.ToDouble(pArithmeticsCalculate(sArgument));
@@ -571,14 +571,14 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         dResult = dOne / dTwo * (System.Math.Log(dOne + dOne / dCoefficient, dE) - System.Math.Log(dOne - dOne / dCoefficient, dE));
                         sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
                     }
-                    sOut = sOut.Replace(sResult, sReplacement);
+                    sOut = sOut.Replace(sReplaced, sReplacement);
                 }
                 // Continue by working only with the Argumented Hyperbolic Secant.
                 while (sOut.Contains(sArcsech))
                 {
                     nfb = sOut.IndexOf(sArcsech);
                     sArgument = pGetArg(sOut, nfb);
-                    sResult = sArcsech + cLeftBracket + sArgument + cRightBracket;
+                    sReplaced = sArcsech + cLeftBracket + sArgument + cRightBracket;
                     if (pIsArithmetic(sArgument))
                     {
                         dCoefficient = System.Convert.ToDouble(pArithmeticsCalculate(sArgument));
@@ -601,14 +601,14 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         dResult = System.Math.Log(System.Math.Sqrt(dOne / dCoefficient - dOne) * System.Math.Sqrt(dOne / dCoefficient + dOne) + dOne / dCoefficient, dE);
                         sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
                     }
-                    sOut = sOut.Replace(sResult, sReplacement);
+                    sOut = sOut.Replace(sReplaced, sReplacement);
                 }
                 // Continue by working only with the Argumented Hyperbolic Cosecant.
                 while (sOut.Contains(sArccsch))
                 {
                     nfb = sOut.IndexOf(sArccsch);
                     sArgument = pGetArg(sOut, nfb);
-                    sResult = sArccsch + cLeftBracket + sArgument + cRightBracket;
+                    sReplaced = sArccsch + cLeftBracket + sArgument + cRightBracket;
                     if (pIsArithmetic(sArgument))
                     {
                         dCoefficient = System.Convert.ToDouble(pArithmeticsCalculate(sArgument));
@@ -623,7 +623,7 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         dResult = System.Math.Log(System.Math.Sqrt(dOne + dOne / (dCoefficient * dCoefficient)) + dOne / dCoefficient, dE);
                         sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
                     }
-                    sOut = sOut.Replace(sResult, sReplacement);
+                    sOut = sOut.Replace(sReplaced, sReplacement);
                 }
                 // Continue by working only with the Hyperbolic Sine.
 
@@ -631,7 +631,7 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                 {
                     nfb = sOut.IndexOf(sSinh);
                     sArgument = pGetArg(sOut, nfb);
-                    sResult = sSinh + cLeftBracket + sArgument + cRightBracket;
+                    sReplaced = sSinh + cLeftBracket + sArgument + cRightBracket;
                     if (pIsArithmetic(sArgument))
                     {
                         dCoefficient = System.Convert.ToDouble(pArithmeticsCalculate(sArgument));
@@ -644,14 +644,14 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         dResult = System.Math.Sinh(dCoefficient);
                         sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
                     }
-                    sOut = sOut.Replace(sResult, sReplacement);
+                    sOut = sOut.Replace(sReplaced, sReplacement);
                 }
                 // Continue by working only with the Hyperbolic Cosine.
                 while (sOut.Contains(sCosh))
                 {
                     nfb = sOut.IndexOf(sCosh);
                     sArgument = pGetArg(sOut, nfb);
-                    sResult = sCosh + cLeftBracket + sArgument + cRightBracket;
+                    sReplaced = sCosh + cLeftBracket + sArgument + cRightBracket;
                     if (pIsArithmetic(sArgument))
                     {
                         dCoefficient = System.Convert.ToDouble(pArithmeticsCalculate(sArgument));
@@ -664,14 +664,14 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         dResult = System.Math.Cosh(dCoefficient);
                         sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
                     }
-                    sOut = sOut.Replace(sResult, sReplacement);
+                    sOut = sOut.Replace(sReplaced, sReplacement);
                 }
                 // Continue by working only with the Hyperbolic Tangent.
                 while (sOut.Contains(sTanh))
                 {
                     nfb = sOut.IndexOf(sTanh);
                     sArgument = pGetArg(sOut, nfb);
-                    sResult = sTanh + cLeftBracket + sArgument + cRightBracket;
+                    sReplaced = sTanh + cLeftBracket + sArgument + cRightBracket;
                     if (pIsArithmetic(sArgument))
                     {
                         dCoefficient = System.Convert.ToDouble(pArithmeticsCalculate(sArgument));
@@ -684,14 +684,14 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         dResult = System.Math.Tanh(dCoefficient);
                         sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
                     }
-                    sOut = sOut.Replace(sResult, sReplacement);
+                    sOut = sOut.Replace(sReplaced, sReplacement);
                 }
                 // Continue by working only with the Hyperbolical Cotangent.
                 while (sOut.Contains(sCtgh))
                 {
                     nfb = sOut.IndexOf(sCtgh);
                     sArgument = pGetArg(sOut, nfb);
-                    sResult = sCtgh + cLeftBracket + sArgument + cRightBracket;
+                    sReplaced = sCtgh + cLeftBracket + sArgument + cRightBracket;
                     if (pIsArithmetic(sArgument))
                     {
                         dCoefficient = System.Convert.ToDouble(pArithmeticsCalculate(sArgument));
@@ -705,14 +705,14 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         dResult = dOne / System.Math.Tanh(dCoefficient);
                         sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
                     }
-                    sOut = sOut.Replace(sResult, sReplacement);
+                    sOut = sOut.Replace(sReplaced, sReplacement);
                 }
                 // Continue by working only with the Hyperbolical Secant.
                 while (sOut.Contains(sSech))
                 {
                     nfb = sOut.IndexOf(sSech);
                     sArgument = pGetArg(sOut, nfb);
-                    sResult = sSech + cLeftBracket + sArgument + cRightBracket;
+                    sReplaced = sSech + cLeftBracket + sArgument + cRightBracket;
                     if (pIsArithmetic(sArgument))
                     {
                         dCoefficient = System.Convert.ToDouble(pArithmeticsCalculate(sArgument));
@@ -725,14 +725,14 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         dResult = dOne / System.Math.Cosh(dCoefficient);
                         sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
                     }
-                    sOut = sOut.Replace(sResult, sReplacement);
+                    sOut = sOut.Replace(sReplaced, sReplacement);
                 }
                 // Continue by working only with the Hyperbolical Cosecant.
                 while (sOut.Contains(sCsch))
                 {
                     nfb = sOut.IndexOf(sCsch);
                     sArgument = pGetArg(sOut, nfb);
-                    sResult = sCsch + cLeftBracket + sArgument + cRightBracket;
+                    sReplaced = sCsch + cLeftBracket + sArgument + cRightBracket;
                     if (pIsArithmetic(sArgument))
                     {
                         dCoefficient = System.Convert.ToDouble(pArithmeticsCalculate(sArgument));
@@ -746,14 +746,14 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         dResult = dOne / System.Math.Sinh(dCoefficient);
                         sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
                     }
-                    sOut = sOut.Replace(sResult, sReplacement);
+                    sOut = sOut.Replace(sReplaced, sReplacement);
                 }
                 // Continue by working only with the Argumented Sine.
                 while (sOut.Contains(sArcsin))
                 {
                     nfb = sOut.IndexOf(sArcsin);
                     sArgument = pGetArg(sOut, nfb);
-                    sResult = sArcsin + cLeftBracket + sArgument + cRightBracket;
+                    sReplaced = sArcsin + cLeftBracket + sArgument + cRightBracket;
                     if (pIsArithmetic(sArgument))
                     {
                         dCoefficient = System.Convert.ToDouble(pArithmeticsCalculate(sArgument));
@@ -767,14 +767,14 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         dResult = System.Math.Asin(dCoefficient);
                         sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
                     }
-                    sOut = sOut.Replace(sResult, sReplacement);
+                    sOut = sOut.Replace(sReplaced, sReplacement);
                 }
                 // Continue by working only with the Argumented Cosine.
                 while (sOut.Contains(sArccos))
                 {
                     nfb = sOut.IndexOf(sArccos);
                     sArgument = pGetArg(sOut, nfb);
-                    sResult = sArccos + cLeftBracket + sArgument + cRightBracket;
+                    sReplaced = sArccos + cLeftBracket + sArgument + cRightBracket;
                     if (pIsArithmetic(sArgument))
                     {
                         dCoefficient = System.Convert.ToDouble(pArithmeticsCalculate(sArgument));
@@ -787,14 +787,14 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         dResult = System.Math.Acos(dCoefficient);
                         sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
                     }
-                    sOut = sOut.Replace(sResult, sReplacement);
+                    sOut = sOut.Replace(sReplaced, sReplacement);
                 }
                 // Continue by working only with the Argumented Tangent.
                 while (sOut.Contains(sArctan))
                 {
                     nfb = sOut.IndexOf(sArctan);
                     sArgument = pGetArg(sOut, nfb);
-                    sResult = sArctan + cLeftBracket + sArgument + cRightBracket;
+                    sReplaced = sArctan + cLeftBracket + sArgument + cRightBracket;
                     if (pIsArithmetic(sArgument))
                     {
                         dCoefficient = System.Convert.ToDouble(pArithmeticsCalculate(sArgument));
@@ -807,14 +807,14 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         dResult = System.Math.Atan(dCoefficient);
                         sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
                     }
-                    sOut = sOut.Replace(sResult, sReplacement);
+                    sOut = sOut.Replace(sReplaced, sReplacement);
                 }
                 // Continue by working only with the Argumented Cotangent.
                 while (sOut.Contains(sArcctg))
                 {
                     nfb = sOut.IndexOf(sArcctg);
                     sArgument = pGetArg(sOut, nfb);
-                    sResult = sArcctg + cLeftBracket + sArgument + cRightBracket;
+                    sReplaced = sArcctg + cLeftBracket + sArgument + cRightBracket;
                     if (pIsArithmetic(sArgument))
                     {
                         dCoefficient = System.Convert.ToDouble(pArithmeticsCalculate(sArgument));
@@ -829,14 +829,14 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         dResult = System.Math.Atan(dOne / dCoefficient);
                         sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
                     }
-                    sOut = sOut.Replace(sResult, sReplacement);
+                    sOut = sOut.Replace(sReplaced, sReplacement);
                 }
                 // Continue by working only with the Argumented Secant.
                 while (sOut.Contains(sArcsec))
                 {
                     nfb = sOut.IndexOf(sArcsec);
                     sArgument = pGetArg(sOut, nfb);
-                    sResult = sArcsec + cLeftBracket + sArgument + cRightBracket;
+                    sReplaced = sArcsec + cLeftBracket + sArgument + cRightBracket;
                     if (pIsArithmetic(sArgument))
                     {
                         dCoefficient = System.Convert.ToDouble(pArithmeticsCalculate(sArgument));
@@ -851,14 +851,14 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         dResult = System.Math.Acos(dOne / dCoefficient);
                         sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
                     }
-                    sOut = sOut.Replace(sResult, sReplacement);
+                    sOut = sOut.Replace(sReplaced, sReplacement);
                 }
                 // Continue by working only with the Argumented Cosecant.
                 while (sOut.Contains(sArccsc))
                 {
                     nfb = sOut.IndexOf(sArccsc);
                     sArgument = pGetArg(sOut, nfb);
-                    sResult = sArccsc + cLeftBracket + sArgument + cRightBracket;
+                    sReplaced = sArccsc + cLeftBracket + sArgument + cRightBracket;
                     if (pIsArithmetic(sArgument))
                     {
                         dCoefficient = System.Convert.ToDouble(pArithmeticsCalculate(sArgument));
@@ -872,14 +872,14 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         dResult = System.Math.Asin(dOne / dCoefficient);
                         sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
                     }
-                    sOut = sOut.Replace(sResult, sReplacement);
+                    sOut = sOut.Replace(sReplaced, sReplacement);
                 }
                 // Continue by working only with the Sine.
                 while (sOut.Contains(sSin))
                 {
                     nfb = sOut.IndexOf(sSin);
                     sArgument = pGetArg(sOut, nfb);
-                    sResult = sSin + cLeftBracket + sArgument + cRightBracket;
+                    sReplaced = sSin + cLeftBracket + sArgument + cRightBracket;
                     if (pIsArithmetic(sArgument))
                     {
                         dCoefficient = System.Convert.ToDouble(pArithmeticsCalculate(sArgument));
@@ -893,14 +893,14 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         dResult = System.Math.Sin(dCoefficient);
                         sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
                     }
-                    sOut = sOut.Replace(sResult, sReplacement);
+                    sOut = sOut.Replace(sReplaced, sReplacement);
                 }
                 // Continue by working only with the Cosine.
                 while (sOut.Contains(sCos))
                 {
                     nfb = sOut.IndexOf(sCos);
                     sArgument = pGetArg(sOut, nfb);
-                    sResult = sCos + cLeftBracket + sArgument + cRightBracket;
+                    sReplaced = sCos + cLeftBracket + sArgument + cRightBracket;
                     if (pIsArithmetic(sArgument))
                     {
                         dCoefficient = System.Convert.ToDouble(pArithmeticsCalculate(sArgument));
@@ -913,14 +913,14 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         dResult = System.Math.Cos(dCoefficient);
                         sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
                     }
-                    sOut = sOut.Replace(sResult, sReplacement);
+                    sOut = sOut.Replace(sReplaced, sReplacement);
                 }
                 // Continue by working only with the Tangent.
                 while (sOut.Contains(sTan))
                 {
                     nfb = sOut.IndexOf(sTan);
                     sArgument = pGetArg(sOut, nfb);
-                    sResult = sTan + cLeftBracket + sArgument + cRightBracket;
+                    sReplaced = sTan + cLeftBracket + sArgument + cRightBracket;
                     if (pIsArithmetic(sArgument))
                     {
                         dCoefficient = System.Convert.ToDouble(pArithmeticsCalculate(sArgument));
@@ -933,14 +933,14 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         dResult = System.Math.Tan(dCoefficient);
                         sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
                     }
-                    sOut = sOut.Replace(sResult, sReplacement);
+                    sOut = sOut.Replace(sReplaced, sReplacement);
                 }
                 // Continue by working only with the Cotangent.
                 while (sOut.Contains(sCtg))
                 {
                     nfb = sOut.IndexOf(sCtg);
                     sArgument = pGetArg(sOut, nfb);
-                    sResult = sCtg + cLeftBracket + sArgument + cRightBracket;
+                    sReplaced = sCtg + cLeftBracket + sArgument + cRightBracket;
                     if (pIsArithmetic(sArgument))
                     {
                         dCoefficient = System.Convert.ToDouble(pArithmeticsCalculate(sArgument));
@@ -954,14 +954,14 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         dResult = dOne / System.Math.Tan(dCoefficient);
                         sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
                     }
-                    sOut = sOut.Replace(sResult, sReplacement);
+                    sOut = sOut.Replace(sReplaced, sReplacement);
                 }
                 // Continue by working only with the Secant.
                 while (sOut.Contains(sSec))
                 {
                     nfb = sOut.IndexOf(sSec);
                     sArgument = pGetArg(sOut, nfb);
-                    sResult = sSec + cLeftBracket + sArgument + cRightBracket;
+                    sReplaced = sSec + cLeftBracket + sArgument + cRightBracket;
                     if (pIsArithmetic(sArgument))
                     {
                         dCoefficient = System.Convert.ToDouble(pArithmeticsCalculate(sArgument));
@@ -974,14 +974,14 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         dResult = dOne / System.Math.Cos(dCoefficient);
                         sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
                     }
-                    sOut = sOut.Replace(sResult, sReplacement);
+                    sOut = sOut.Replace(sReplaced, sReplacement);
                 }
                 // Continue by working only with the Cosecant.
                 while (sOut.Contains(sCsc))
                 {
                     nfb = sOut.IndexOf(sCsc);
                     sArgument = pGetArg(sOut, nfb);
-                    sResult = sCsc + cLeftBracket + sArgument + cRightBracket;
+                    sReplaced = sCsc + cLeftBracket + sArgument + cRightBracket;
                     if (pIsArithmetic(sArgument))
                     {
                         dCoefficient = System.Convert.ToDouble(pArithmeticsCalculate(sArgument));
@@ -994,14 +994,14 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         dResult = dOne / System.Math.Sin(dCoefficient);
                         sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
                     }
-                    sOut = sOut.Replace(sResult, sReplacement);
+                    sOut = sOut.Replace(sReplaced, sReplacement);
                 }
                 // Continue by working only with the Floor Number.
                 while (sOut.Contains(sFloor))
                 {
                     nfb = sOut.IndexOf(sFloor);
                     sArgument = pGetArg(sOut, nfb);
-                    sResult = sFloor + cLeftBracket + sArgument + cRightBracket;
+                    sReplaced = sFloor + cLeftBracket + sArgument + cRightBracket;
                     if (pIsArithmetic(sArgument))
                     {
                         dCoefficient = System.Convert.ToDouble(pArithmeticsCalculate(sArgument));
@@ -1015,14 +1015,14 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         dResult = System.Math.Floor(dCoefficient);
                         sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
                     }
-                    sOut = sOut.Replace(sResult, sReplacement);
+                    sOut = sOut.Replace(sReplaced, sReplacement);
                 }
                 // Continue by working only with the Absolut Number.
                 while (sOut.Contains(sAbs))
                 {
                     nfb = sOut.IndexOf(sAbs);
                     sArgument = pGetArg(sOut, nfb);
-                    sResult = sAbs + cLeftBracket + sArgument + cRightBracket;
+                    sReplaced = sAbs + cLeftBracket + sArgument + cRightBracket;
                     if (pIsArithmetic(sArgument))
                     {
                         dCoefficient = System.Convert.ToDouble(pArithmeticsCalculate(sArgument));
@@ -1035,7 +1035,7 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                         dResult = System.Math.Abs(dCoefficient);
                         sReplacement = cLeftBracket + System.Convert.ToString(dResult) + cRightBracket;
                     }
-                    sOut = sOut.Replace(sResult, sReplacement);
+                    sOut = sOut.Replace(sReplaced, sReplacement);
                 }
                 // Continue by working only with the Factorial.
                 while (sOut.Contains(sFactorial))
@@ -1122,7 +1122,7 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                             }
                         }
                     }
-                    sResult = sRow1 + sFactorial;
+                    sReplaced = sRow1 + sFactorial;
                     if (pIsArithmetic(sRow1))
                     {
                         dFirstArgument = System.Convert.ToDouble(pArithmeticsCalculate(sRow1));
@@ -1313,7 +1313,7 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                             }
                         }
                     }
-                    sResult = sRow1 + sPow + sRow2;
+                    sReplaced = sRow1 + sPow + sRow2;
                     if (pIsArithmetic(sRow1))
                     {
                         dFirstArgument = System.Convert.ToDouble(pArithmeticsCalculate(sRow1));
@@ -1497,7 +1497,7 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
                             }
                         }
                     }
-                    sResult = sRow1 + sRemainder + sRow2;
+                    sReplaced = sRow1 + sRemainder + sRow2;
                     if (pIsArithmetic(sRow1))
                     {
                         dFirstArgument = System.Convert.ToDouble(pArithmeticsCalculate(sRow1));
