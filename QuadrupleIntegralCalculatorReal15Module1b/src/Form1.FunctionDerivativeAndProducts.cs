@@ -29,7 +29,7 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
 			// A term without the variable's text is constant.
 			if (s.IndexOf(stringX) < 0)
 			{
-				return string.Concat("0", "");
+				return "0";
 			}
 			
 			s = sRemoveExternalBrackets(s);
@@ -748,19 +748,19 @@ namespace QuadrupleIntegralCalculatorReal15Module1b
 				
 				if (sUnknown == "(")
 				{
-					int intUnknownSmth = 1;
+					int intDepth = 1;
 					i++;
-					while (intUnknownSmth > 0)
+					while (intDepth > 0)
 					{
-						string sSmth = s.Substring(i, 1);
-						if (sSmth == "(")
+						string sCharacter = s.Substring(i, 1);
+						if (sCharacter == "(")
 						{
-							intUnknownSmth++;
+							intDepth++;
 						}
-						if (sSmth == ")")
+						if (sCharacter == ")")
 						{
-							intUnknownSmth--;
-							if (intUnknownSmth == 0)
+							intDepth--;
+							if (intDepth == 0)
 							{
 								break;
 							}
