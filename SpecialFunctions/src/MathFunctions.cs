@@ -7,34 +7,27 @@ namespace SpecialFunctions
         public static Double UpperEllipsoid4(Double x, Double y, Double z, Double w) {
 	        // Surface of 1 = x² + (y/2)² + (z/3)² + (w/4)²; the sum is NaN once the radicand goes
 	        // below zero, e.g. x=1, y=2 gives 1-1-1 = -1.
-	        Double result = Pow(1d - Pow(x,2d) - Pow(y / 2d,2d) - Pow(z / 3d,2d) - Pow(w / 4d,2d),0.5);
-	        return result;
+	        return Pow(1d - Pow(x,2d) - Pow(y / 2d,2d) - Pow(z / 3d,2d) - Pow(w / 4d,2d),0.5);
         }
         
         public static Double LowerSemicircle(Double x) {
-	        Double result = (-Pow(1d - Pow(x,2d),0.5));
-	        return result;
+	        return -Pow(1d - Pow(x,2d),0.5);
         }
         
         public static Double UpperSemicircle(Double x) {
-	        Double result = Pow(1d - Pow(x,2d),0.5);
-	        return result;
+	        return Pow(1d - Pow(x,2d),0.5);
         }
         public static Double LowerEllipse(Double x, Double y) {
-	        Double result = (-Pow(1d - Pow(x,2d) - Pow(y / 2d,2d),0.5));
-	        return result;
+	        return -Pow(1d - Pow(x,2d) - Pow(y / 2d,2d),0.5);
         }
         public static Double UpperEllipse(Double x, Double y) {
-	        Double result = Pow(1d - Pow(x,2d) - Pow(y / 2d,2d),0.5);
-	        return result;
+	        return Pow(1d - Pow(x,2d) - Pow(y / 2d,2d),0.5);
         }
         public static Double LowerEllipsoid(Double x, Double y, Double z) {
-	        Double result = (-Pow(1d - Pow(x,2d) - Pow(y / 2d,2d) - Pow(z / 3d,2d),0.5));
-	        return result;
+	        return -Pow(1d - Pow(x,2d) - Pow(y / 2d,2d) - Pow(z / 3d,2d),0.5);
         }
         public static Double UpperEllipsoid(Double x, Double y, Double z) {
-	        Double result = Pow(1d - Pow(x,2d) - Pow(y / 2d,2d) - Pow(z / 3d,2d),0.5);
-	        return result;
+	        return Pow(1d - Pow(x,2d) - Pow(y / 2d,2d) - Pow(z / 3d,2d),0.5);
         }
 
         public static Double Sqrt(Double x) {
